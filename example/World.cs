@@ -220,7 +220,7 @@ namespace LostSurvivor.Example
         {
             who.transform.position = target.footPosition + new Vector3(2f, 0f, 0f);
             EntityLocator hit = Object.FindObjectsOfType<EntityLocator>()
-                .Where(l => l.gameObject.layer == LayerIndex.pickups.intVal && l.GetComponent<SphereCollider>() is SphereCollider s
+                .Where(l => l.gameObject.layer == LayerIndex.pickups.intVal && l.entity != who.gameObject && l.GetComponent<SphereCollider>() is SphereCollider s
                     && s.isTrigger && Vector3.Distance(who.corePosition, l.transform.position) <= s.radius + reach)
                 .OrderBy(l => Vector3.Distance(who.corePosition, l.transform.position))
                 .FirstOrDefault();

@@ -58,6 +58,5 @@ namespace LostSurvivor.Tests
             teamIndexOverride = TeamIndex.Player
         }.Perform();
 
-        protected static bool Owned(CharacterMaster m) => m.minionOwnership.ownerMaster;
     }
 }
