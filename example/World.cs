@@ -73,6 +73,7 @@ namespace LostSurvivor.Example
             Item("Focus Beacon", ItemTier.Tier2, ItemTag.HoldoutZoneRelated);
             Item("Unique Relic", ItemTier.Tier3, ItemTag.CannotCopy);
             Item("Pearl", ItemTier.Boss, ItemTag.CannotSteal);
+            Item("Turret Kit", ItemTier.Tier2, ItemTag.AIBlacklist);
             RoR2Content.Items.MinionLeash = Item("MinionLeash", ItemTier.NoTier);
             RoR2Content.Items.MinionLeash.hidden = true;
             DLC1Content.Items.GummyCloneIdentifier = Item("GummyCloneIdentifier", ItemTier.NoTier);

@@ -283,7 +283,8 @@ namespace LostSurvivor
                 && !def.ContainsTag(ItemTag.OnKillEffect)
                 && !def.ContainsTag(ItemTag.HoldoutZoneRelated)
                 && !def.ContainsTag(ItemTag.CannotCopy)
-                && !def.ContainsTag(ItemTag.CannotSteal);
+                && !def.ContainsTag(ItemTag.CannotSteal)
+                && !def.ContainsTag(ItemTag.AIBlacklist);
         }
 
         internal static void Befriend(CharacterBody body, Interactor activator)

@@ -17,7 +17,7 @@ namespace RoR2
     public enum ItemIndex { None = -1 }
     public enum TeamIndex { None = -1, Player = 1, Monster }
     public enum ItemTier { Tier1, Tier2, Tier3, Boss = 4, NoTier }
-    public enum ItemTag { OnKillEffect, HoldoutZoneRelated, CannotCopy, CannotSteal }
+    public enum ItemTag { OnKillEffect, HoldoutZoneRelated, CannotCopy, CannotSteal, AIBlacklist }
     public enum DifficultyIndex { Easy, Normal, Hard, Eclipse1, Eclipse2, Eclipse3, Eclipse4, Eclipse5, Eclipse6, Eclipse7, Eclipse8 }
     public enum SceneType { Stage, Intermission }
     public enum Interactability { Disabled, Available = 2 }

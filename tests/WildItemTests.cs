@@ -6,7 +6,7 @@ namespace LostSurvivor.Tests
 {
     public class WildItemTests : WorldTest
     {
-        static readonly string[] TurnedAway = { "Hidden Token", "Untiered Shard", "Gasoline", "Focus Beacon", "Unique Relic", "Pearl" };
+        static readonly string[] TurnedAway = { "Hidden Token", "Untiered Shard", "Gasoline", "Focus Beacon", "Unique Relic", "Pearl", "Turret Kit" };
 
         [Fact]
         public void AFixedCountIsItemsPerStageTimesTheStageNumberFromTheWeightedTiers()
