@@ -151,7 +151,7 @@ namespace LostSurvivor.Example
             Object.DontDestroyOnLoad(runObject);
             Run run = runObject.AddComponent<Run>();
             run.selectedDifficulty = difficulty;
-            foreach (ItemDef item in items.Values.Where(i => i.tier != ItemTier.NoTier && i != RoR2Content.Items.MinionLeash))
+            foreach (ItemDef item in items.Values.Where(i => i.tier != ItemTier.NoTier))
             {
                 List<PickupIndex> drops = item.tier == ItemTier.Tier1 ? run.availableTier1DropList
                     : item.tier == ItemTier.Tier2 ? run.availableTier2DropList

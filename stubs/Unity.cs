@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Component =>
             Engine.live.SelectMany(go => go.components.OfType<T>()).ToArray();
-
-        public override string ToString() => name;
     }
 
     public class ScriptableObject : Object { }
@@ -215,11 +213,6 @@ namespace UnityEngine
                     else Advance(b, routine);
                 }
             }
-        }
-
-        public static void Run(float seconds)
-        {
-            for (float t = 0f; t < seconds; t += Time.fixedDeltaTime) Step();
         }
 
         internal static void Advance(MonoBehaviour b, IEnumerator routine)
