@@ -22,7 +22,6 @@ namespace LostSurvivor.Example
     {
         public const string RiskOfOptionsGuid = "com.rune580.riskofoptions";
 
-        public readonly LostSurvivorPlugin plugin;
         public readonly Dictionary<string, ItemDef> items = new Dictionary<string, ItemDef>();
         public readonly NodeGraph groundNodes = new NodeGraph();
         public CharacterMaster player;
@@ -96,7 +95,7 @@ namespace LostSurvivor.Example
             new Harmony(LostSurvivorPlugin.GUID).UnpatchAll(LostSurvivorPlugin.GUID);
             GameObject manager = new GameObject("BepInEx_Manager");
             Object.DontDestroyOnLoad(manager);
-            plugin = manager.AddComponent<LostSurvivorPlugin>();
+            manager.AddComponent<LostSurvivorPlugin>();
         }
 
         GameObject Body(string name, string displayName, HullClassification hull = HullClassification.Human)
