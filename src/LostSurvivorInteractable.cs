@@ -107,9 +107,7 @@ namespace LostSurvivor
 
         public string GetContextString(Interactor activator)
         {
-            // Money is cast to int and then to uint, so any fractional part is dropped before it
-            // is shown.
-            uint gold = (uint)(body && body.master ? (int)body.master.money : 0);
+            uint gold = body && body.master ? body.master.money : 0;
             string name = body ? body.GetDisplayName() : "Survivor";
             if (gold <= 0)
             {
