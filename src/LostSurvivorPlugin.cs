@@ -18,7 +18,7 @@ namespace LostSurvivor
     /// your side and copy items as you play.
     /// </summary>
     [BepInPlugin(GUID, NAME, VERSION)]
-    [BepInDependency("com.rune580.riskofoptions", BepInDependency.DependencyFlags.SoftDependency)]
+    [BepInDependency(RiskOfOptionsGuid, BepInDependency.DependencyFlags.SoftDependency)]
     public class LostSurvivorPlugin : BaseUnityPlugin
     {
         public const string GUID = "com.lostsurvivor.LostSurvivor";
