@@ -320,9 +320,9 @@ namespace LostSurvivor
             Object.DontDestroyOnLoad(wild.gameObject);
 
             BaseAI ai = wild.GetComponent<BaseAI>();
-            var owner = wild.GetComponent<AIOwnership>()
-                        ?? wild.gameObject.AddComponent<AIOwnership>();
-            owner.ownerMaster = player;
+            var ownership = wild.GetComponent<AIOwnership>()
+                            ?? wild.gameObject.AddComponent<AIOwnership>();
+            ownership.ownerMaster = player;
             if (ai) ai.leader.gameObject = activatorBody.gameObject;
 
             if (LostSurvivorConfig.GiveMinionLeash.Value &&
@@ -428,8 +428,8 @@ namespace LostSurvivor
                 // regroups even when it copies nothing.
                 tag.RequestRegroup();
 
-                CharacterMaster wild = tag.GetComponent<CharacterMaster>();
-                CharacterMaster player = wild && wild.minionOwnership ? wild.minionOwnership.ownerMaster : null;
+                CharacterMaster survivor = tag.GetComponent<CharacterMaster>();
+                CharacterMaster player = survivor && survivor.minionOwnership ? survivor.minionOwnership.ownerMaster : null;
                 if (!player || !player.inventory || perStage <= 0) continue;
 
                 List<ItemIndex> pool = new List<ItemIndex>();
@@ -447,9 +447,9 @@ namespace LostSurvivor
                 // 2 per stage, the transition after the third clear gives 6 items.
                 int copies = perStage * clear;
                 for (int i = 0; i < copies; i++)
-                    wild.inventory.GiveItemPermanent(pool[Random.Range(0, pool.Count)], 1);
+                    survivor.inventory.GiveItemPermanent(pool[Random.Range(0, pool.Count)], 1);
 
-                LostSurvivorPlugin.Log.LogInfo($"{wild.name} copied {copies} items from {player.name}.");
+                LostSurvivorPlugin.Log.LogInfo($"{survivor.name} copied {copies} items from {player.name}.");
             }
         }
     }
